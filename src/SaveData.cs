@@ -1,0 +1,9 @@
+/// <summary>
+/// The player's saved progress.
+/// </summary>
+public class SaveData
+{
+    public static SaveData Instance { get; } = new SaveData();
+
+    public int Coins;
+}
