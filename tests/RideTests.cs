@@ -116,7 +116,7 @@ public class RideTests
     [Fact]
     public void TricksScoreAfterTwoSecondsInTheAirAndBankCoins()
     {
-        Ride ride = Play(Score, "wait 4;exit Ground;trick 1;wait 1.9");
+        Ride ride = Play(Score, "wait 4;exit Ground;input Horizontal 1;trick 1;wait 1.9");
         Assert.Equal(0, ride.Rider.currentscore);
         ride.Run("wait 2.2");
         Assert.StartsWith("BIGAIR ", ride.Rider.txt_Style.text);
@@ -130,7 +130,7 @@ public class RideTests
             Run(ride, "trick " + trick + ";wait 0.1");
             Assert.StartsWith(name, ride.Rider.txt_Style.text);
         }
-        Run(ride, "release;input Horizontal 1;wait 0.1");
+        Run(ride, "release;wait 0.1");
         Assert.StartsWith("LOWKICK ", ride.Rider.txt_Style.text);
         Run(ride, "input Horizontal 0;trick 2;wait 0.5;enter Ground;wait 0.02;trick 1");
         Assert.Equal(0, ride.Rider.anim.GetInteger("trickCount"));
@@ -194,7 +194,7 @@ public class RideTests
     {
         Assert.Contains("Level 3 complete", Log(() => Play(Race, "wait 30")));
         Ride lost = null;
-        Assert.Contains("Level 7 lost", Log(() => lost = Play(7, "wait 4;exit Ground;wait 25;enter Ground;wait 30")));
+        Assert.Contains("Level 7 lost", Log(() => lost = Play(7, "wait 4;exit Ground;wait 4;enter Ground;wait 40")));
         Assert.Equal(3, lost.Finish.GetComponent<RaceScript>().rank);
         Assert.Contains("Level 1 lost", Log(() => Play(Score, "enter GameComplete")));
         Ride won = null;
