@@ -52,14 +52,18 @@ public class Ride
         Ride ride = new Ride { Finish = new GameObject("Finish") { tag = "GameComplete" } };
         ride.Finish.transform.position = new Vector3(0, 0, 500);
         ride.Finish.AddComponent<RaceScript>();
-        new GameObject("GSF_GameController").AddComponent<GSF_GameController>().Levels = Enumerable.Range(1, 15).Select(n => new GSF_GameController.Level
+        new GameObject("GSF_GameController").AddComponent<GSF_GameController>().Levels = Enumerable.Range(1, 15).Select(n =>
         {
-            isRace = RaceLevels.Contains(n),
-            isScoreBased = !RaceLevels.Contains(n) && n % 2 == 1,
-            isTimeBased = !RaceLevels.Contains(n) && n % 2 == 0,
-            TotalScore = 100,
-            TotalRacers = RaceLevels.Contains(n) ? 2 : 0,
-            FinishPoint = ride.Finish
+            bool race = RaceLevels.Contains(n);
+            return new GSF_GameController.Level
+            {
+                isRace = race,
+                isScoreBased = !race && n % 2 == 1,
+                isTimeBased = !race && n % 2 == 0,
+                TotalScore = 100,
+                TotalRacers = race ? 2 : 0,
+                FinishPoint = ride.Finish
+            };
         }).ToArray();
         new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 
