@@ -16,6 +16,7 @@ public class Ride
 
     public SnowboardController Rider;
     public GameObject Finish;
+    public Button BoostButton => Rider.Boost.transform.GetChild(0).GetComponent<Button>();
     readonly Dictionary<string, GameObject> contacts = new Dictionary<string, GameObject>();
     readonly List<GameObject> movers = new List<GameObject>();
 
@@ -180,7 +181,7 @@ public class Ride
                     Rider.PointerUpStyle();
                     break;
                 case "boost":
-                    if (Rider.Boost.transform.GetChild(0).GetComponent<Button>().interactable)
+                    if (BoostButton.interactable)
                     {
                         Rider.BoostPowerupUsed();
                     }
@@ -207,7 +208,7 @@ public class Ride
             .Where(t => t.gameObject.activeInHierarchy).Select(t => " " + t.gameObject.name + "=\"" + t.text + "\""));
         Image glider = Rider.GliderUI.transform.GetChild(0).GetComponent<Image>();
         return $"t={Time.time:F2} pos={body.transform.position} speed={MathF.Sqrt(Vector3.SqrMagnitude(body.velocity)):F1} {(Rider.isGrounded ? "grounded" : "airborne")} anim={Rider.anim.state ?? "-"}{shown}"
-            + $" boost={Rider.Boost.GetComponent<Image>().fillAmount:F3} {(Rider.Boost.transform.GetChild(0).GetComponent<Button>().interactable ? "on" : "off")}"
+            + $" boost={Rider.Boost.GetComponent<Image>().fillAmount:F3} {(BoostButton.interactable ? "on" : "off")}"
             + (Rider.GliderUI.activeInHierarchy ? $" glider={glider.fillAmount:F2}" : "") + (Rider.pity.activeSelf ? " pity" : "");
     }
 }

@@ -46,7 +46,6 @@ public class RideTests
     }
 
     static Text Banner(Ride ride) => ride.Rider.LevelModeText.transform.GetChild(0).GetComponent<Text>();
-    static Button BoostButton(Ride ride) => ride.Rider.Boost.transform.GetChild(0).GetComponent<Button>();
     static bool[] TrickButtons(Ride ride) => Enumerable.Range(0, 3).Select(i => ride.Rider.go_style.transform.GetChild(i).GetComponent<Button>().interactable).ToArray();
     static float Speed(Ride ride) => MathF.Sqrt(Vector3.SqrMagnitude(ride.Rider.rigidbdy.velocity));
 
@@ -143,13 +142,13 @@ public class RideTests
     {
         Ride ride = Play(TimeTrial, "wait 4;exit Ground;wait 2;trick 1;wait 8");
         Assert.InRange(ride.Rider.Boost.GetComponent<Image>().fillAmount, 0.39f, 0.401f);
-        Assert.False(BoostButton(ride).interactable);
+        Assert.False(ride.BoostButton.interactable);
         ride.Run("wait 0.2");
-        Assert.True(BoostButton(ride).interactable);
+        Assert.True(ride.BoostButton.interactable);
         ride.Run("boost");
         Assert.Equal(40f, ride.Rider.speed);
         Assert.Equal(0f, ride.Rider.Boost.GetComponent<Image>().fillAmount);
-        Assert.False(BoostButton(ride).interactable);
+        Assert.False(ride.BoostButton.interactable);
         ride.Run("wait 2");
         Assert.Equal(20f, ride.Rider.speed);
     }
