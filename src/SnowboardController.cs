@@ -382,9 +382,9 @@ public class SnowboardController : MonoBehaviour
         {
             steerInput = Input.GetAxis("Horizontal");
             accelInput = Input.GetAxis("Vertical");
-            // GetButton is true on every frame it is held, so holding Jump while still touching
-            // ground adds an impulse each frame.
-            if(isGrounded && Input.GetButton("Jump"))
+            // GetButtonDown is true only on the frame Jump is pressed, so holding it gives one
+            // impulse.
+            if(isGrounded && Input.GetButtonDown("Jump"))
             {
                 print("Chaal!");
                 rigidbdy.AddForce(new Vector3(0, jumpDistance, 0), ForceMode.Impulse);
@@ -394,7 +394,7 @@ public class SnowboardController : MonoBehaviour
         {
             steerInput = UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Horizontal");
             accelInput = UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Vertical");
-            if (isGrounded && UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("Jump"))
+            if (isGrounded && UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButtonDown("Jump"))
             {
                 rigidbdy.AddForce(new Vector3(0, jumpDistance, 0), ForceMode.Impulse);
             }
@@ -404,7 +404,7 @@ public class SnowboardController : MonoBehaviour
             // In tilt mode the mouse axes stand in for steering and pitch.
             steerInput = UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Mouse X");
             accelInput = UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetAxis("Mouse Y");
-            if (isGrounded && UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButton("Jump"))
+            if (isGrounded && UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.GetButtonDown("Jump"))
             {
                 rigidbdy.AddForce(new Vector3(0, jumpDistance, 0), ForceMode.Impulse);
             }

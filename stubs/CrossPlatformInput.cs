@@ -7,6 +7,6 @@ namespace UnityStandardAssets.CrossPlatformInput
     public static class CrossPlatformInputManager
     {
         public static float GetAxis(string name) => Input.GetAxis(name);
-        public static bool GetButton(string name) => Input.GetButton(name);
+        public static bool GetButtonDown(string name) => Input.GetButtonDown(name);
     }
 }

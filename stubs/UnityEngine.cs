@@ -253,11 +253,27 @@ namespace UnityEngine
     public static class Input
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        static readonly HashSet<string> pressed = new HashSet<string>();
 
-        public static void Set(string name, float value) => axes[name] = value;
-        internal static void Clear() => axes.Clear();
+        /// <summary>A button that goes from 0 to another value counts as pressed for the next frame.</summary>
+        public static void Set(string name, float value)
+        {
+            if (value != 0 && GetAxis(name) == 0)
+            {
+                pressed.Add(name);
+            }
+            axes[name] = value;
+        }
+
+        internal static void Clear()
+        {
+            axes.Clear();
+            EndFrame();
+        }
+
+        internal static void EndFrame() => pressed.Clear();
         public static float GetAxis(string name) => axes.GetValueOrDefault(name);
-        public static bool GetButton(string name) => GetAxis(name) != 0;
+        public static bool GetButtonDown(string name) => pressed.Contains(name);
     }
 
     public static class Time
@@ -292,7 +308,8 @@ namespace UnityEngine
 
     /// <summary>
     /// One frame of 0.02 s: Start on new behaviours, FixedUpdate, the physics step, the contacts
-    /// the caller reports, Update, then the coroutines whose wait is over.
+    /// the caller reports, Update, the end of the frame's button presses, then the coroutines whose
+    /// wait is over.
     /// </summary>
     public static class PlayerLoop
     {
@@ -327,6 +344,7 @@ namespace UnityEngine
             GameObject.all.SelectMany(g => g.components.OfType<Rigidbody>()).ToList().ForEach(body => body.Step(Time.deltaTime));
             contacts?.Invoke();
             live.ForEach(b => b.Call("Update"));
+            Input.EndFrame();
             Time.time += Time.deltaTime;
             foreach (var wait in waiting.Where(w => w.at <= Time.time + 0.001f).ToList())
             {

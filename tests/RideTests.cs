@@ -91,8 +91,8 @@ public class RideTests
             Ride ride = Play(TimeTrial, "wait 5;input " + steer + " 1;wait 0.5", controls);
             Assert.True(ride.Rider.transform.forward.x > 0.1f && ride.Rider.transform.position.z > 0);
             Assert.Equal(0.8f, ride.Rider.rigidbdy.drag);
-            Run(ride, "input Jump 1;wait 0.02");
-            Assert.True(ride.Rider.rigidbdy.velocity.y > 0);
+            Run(ride, "input Jump 1;wait 0.1");
+            Assert.InRange(ride.Rider.rigidbdy.velocity.y, 1f, ride.Rider.jumpDistance);
         }
         Ride air = Play(TimeTrial, "wait 4.5;exit Ground;wait 0.1");
         Assert.Equal(0.2f, air.Rider.rigidbdy.drag);
