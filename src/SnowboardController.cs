@@ -32,6 +32,7 @@ public class SnowboardController : MonoBehaviour
     public GameObject perfect;
 
     private bool isGliding;
+    private int gliderPickups;
     private bool isPowerUp;
 
     public enum Controls
@@ -501,8 +502,12 @@ public class SnowboardController : MonoBehaviour
     IEnumerator WaitForGliderPowerup(float time)
     {
         yield return new WaitForSeconds(time);
-        isGliding = false;
-        GliderUI.SetActive(false);
+        // Only the last pickup's timer ends gliding, so a second glider gets its full time.
+        if (--gliderPickups == 0)
+        {
+            isGliding = false;
+            GliderUI.SetActive(false);
+        }
     }
 
     /// <summary>
@@ -599,6 +604,7 @@ public class SnowboardController : MonoBehaviour
             GliderUI.SetActive(true);
             GliderUI.transform.GetChild(0).GetComponent<Image>().fillAmount = 1f;
             col.gameObject.SetActive(false);
+            gliderPickups++;
             StartCoroutine(WaitForGliderPowerup(10f));
         }
 
