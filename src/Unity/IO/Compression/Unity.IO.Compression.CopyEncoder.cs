@@ -7,10 +7,6 @@ namespace Unity.IO.Compression
         private const int PaddingSize = 5;
         private const int MaxUncompressedBlockSize = 65536;
 
-        public CopyEncoder()
-        {
-        }
-
         /// <summary>
         /// Writes one deflate stored block: a 3-bit header, padding to a byte, LEN and NLEN, then
         /// raw bytes. A null input writes an empty block.
@@ -57,8 +53,7 @@ namespace Unity.IO.Compression
             output.WriteUInt16(len);
 
             // NLEN is the ones' complement of LEN; for example, LEN 5 (0x0005) gives 0xFFFA.
-            UInt16 numl = (UInt16)~len;
-            output.WriteUInt16(numl);
+            output.WriteUInt16((UInt16)~len);
         }
     }
 }
