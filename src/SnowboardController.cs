@@ -427,7 +427,7 @@ public class SnowboardController : MonoBehaviour
                 // constant upward force of 500 keeps it aloft.
                 rigidbdy.constraints = RigidbodyConstraints.FreezeRotationX | RigidbodyConstraints.FreezeRotationZ;
 
-                rigidbdy.AddRelativeForce(steerInput * steerslide * (10f), (500f), (1f * speed), ForceMode.Force);
+                rigidbdy.AddRelativeForce(steerInput * steerslide * 10f, 500f, speed, ForceMode.Force);
                 rigidbdy.AddRelativeTorque(0, steerInput * turnspeed / 2.0f, 0);
             }
             else
@@ -449,7 +449,7 @@ public class SnowboardController : MonoBehaviour
                     euler *= steerInput;
                     child.transform.localRotation = Quaternion.Slerp(child.transform.localRotation, Quaternion.Euler(euler), 10f * Time.deltaTime);
 
-                    rigidbdy.AddRelativeForce(steerInput * steerslide * (2.0f), (0), (1f * speed), ForceMode.Force);
+                    rigidbdy.AddRelativeForce(steerInput * steerslide * 2.0f, 0, speed, ForceMode.Force);
                     rigidbdy.AddRelativeTorque(0, steerInput * turnspeed, 0);
                 }
                 else if (!isGrounded)
