@@ -7,7 +7,7 @@ using Xunit;
 using static SnowboardController.Controls;
 
 /// <summary>
-/// The game's jobs, played through the start's own scene and commands.
+/// What the game does, played through the start's own scene and commands.
 /// </summary>
 public class RideTests
 {
