@@ -161,7 +161,8 @@ public class Ride
                     Input.Set(string.Join(" ", words[1..^1]), float.Parse(last));
                     break;
                 case "enter":
-                    contacts[last] = Touched();
+                    // The finish is the level's own object, which carries the race's RaceScript.
+                    contacts[last] = other = last == Finish.tag ? Finish : Touched();
                     Rider.gameObject.SendMessage("OnCollisionEnter", new Collision(other));
                     break;
                 case "exit":
